@@ -30,5 +30,20 @@ namespace TechRevitPlugins.Properties
                 this["设置"] = value;
             }
         }
+
+        [DebuggerNonUserCode]
+        [UserScopedSetting]
+        [DefaultSettingValue("http://localhost:8090")]
+        public string ServiceUrl
+        {
+            get
+            {
+                return (string)this["ServiceUrl"];
+            }
+            set
+            {
+                this["ServiceUrl"] = value;
+            }
+        }
     }
 }

@@ -1,0 +1,8 @@
+namespace TechRevitPlugins
+{
+    public enum RequestType
+    {
+        Get,
+        Post
+    }
+}
