@@ -1229,11 +1229,18 @@ namespace TechRevitPlugins
                 TreeNodeData data = dicTreeNodeCollect[kv.Key];
                 string parentID = data.ParentId;
                 string laneID = data.LaneId;
+                // A category that an earlier group put in the tree as an ancestor is there already.
+                if (dicTn.ContainsKey(kv.Key))
+                {
+                    continue;
+                }
                 TreeNode node = new TreeNode(data.Name);
                 node.Tag = data;
+                dicTn[kv.Key] = node;
                 // Walks up ParentId and wraps the node in each ancestor in turn. dicTn reuses
                 // ancestors, so favorites in sibling categories share one parent node. The walk
-                // ends at a lane root, whose ParentId is "", or at an unknown key.
+                // ends at a lane root, whose ParentId is "", at an unknown key, or at an ancestor
+                // already in the tree.
                 while (parentID != "")
                 {
                     string key = parentID + laneID;
@@ -1255,6 +1262,10 @@ namespace TechRevitPlugins
                     }
                     n1.Nodes.Add(node);
                     node = n1;
+                    if (node.TreeView != null)
+                    {
+                        break;
+                    }
                     parentID = d1.ParentId;
                 }
                 // The top node of the chain is added as a root only if an earlier group has not
