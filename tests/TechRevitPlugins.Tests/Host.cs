@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -15,10 +17,11 @@ namespace TechRevitPlugins.Tests
 {
     /// <summary>
     /// Does the host's part for a test: one open document, the raised external events, and the user's
-    /// answer to each message box the add-in shows.
+    /// answer to each message box the add-in shows; the cloud server stand-in runs on a free port.
     /// </summary>
     public class Host : IDisposable
     {
+        public static readonly string ServiceUrl = StartCloudServer();
         public Document Doc = new Document();
         public UIDocument UIDoc;
         public UIApplication UIApp;
@@ -32,6 +35,11 @@ namespace TechRevitPlugins.Tests
             UIDoc = new UIDocument(Doc);
             UIApp = new UIApplication(UIDoc);
             Event = ExternalEvent.Create(Handler);
+            Config.ServiceUrl = ServiceUrl;
+            if (Config.UserToken == "")
+            {
+                Request.HttpLogin(ServiceUrl + "/pop/pc/login", "zhangsan", "123456");
+            }
             Config.ModuleDirectory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(Config.ModuleDirectory);
             Config.RecentFamilyData.Clear();
@@ -45,6 +53,59 @@ namespace TechRevitPlugins.Tests
                 }
             };
             closer.Start();
+        }
+
+        public static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        static string StartCloudServer()
+        {
+            int port = FreePort();
+            CloudServer.Program.Start(port);
+            return "http://localhost:" + port;
+        }
+
+        /// <summary>
+        /// Opens the cloud library window as its command does.
+        /// </summary>
+        public CloudFamily OpenLibrary(int collect)
+        {
+            CloudFamily form = new CloudFamily(collect) { doc = Doc, uiDoc = UIDoc, _executeEventHandler = Handler, _externalEvent = Event };
+            form.Show();
+            return form;
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
+        }
+
+        public static FamilyPanel[] Cards(Control form, string panel)
+        {
+            return Find<FlowLayoutPanel>(form, panel).Controls.Cast<FamilyPanel>().ToArray();
+        }
+
+        public static string[] Names(Control form, string panel)
+        {
+            return Cards(form, panel).Select(c => c.fileName).ToArray();
+        }
+
+        public static TreeNode Node(TreeView tree, string path)
+        {
+            TreeNodeCollection nodes = tree.Nodes;
+            TreeNode node = null;
+            foreach (string text in path.Split('/'))
+            {
+                node = nodes.Cast<TreeNode>().Single(n => n.Text == text);
+                nodes = node.Nodes;
+            }
+            return node;
         }
 
         /// <summary>
