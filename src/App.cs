@@ -7,7 +7,10 @@ using Autodesk.Revit.UI;
 
 namespace TechRevitPlugins
 {
-    public class App
+    /// <summary>
+    /// The add-in's start: puts its buttons on the ribbon.
+    /// </summary>
+    public class App : IExternalApplication
     {
         public static App app;
         /// <summary>
@@ -15,6 +18,24 @@ namespace TechRevitPlugins
         /// </summary>
         public PushButton RecentFamilyBtn1;
         public PushButton RecentFamilyBtn2;
+
+        public Result OnStartup(UIControlledApplication application)
+        {
+            app = this;
+            string assembly = typeof(App).Assembly.Location;
+            RibbonPanel panel = application.CreateRibbonPanel("构件库");
+            panel.AddItem(new PushButtonData("CloudFamily", "云构件库", assembly, typeof(CloudFamilyCommand).FullName));
+            panel.AddItem(new PushButtonData("CollectFamily", "我的收藏", assembly, typeof(CollectFamilyCommand).FullName));
+            panel.AddItem(new PushButtonData("RecentFamily", "最近使用", assembly, typeof(RecentFamilyCommand).FullName));
+            RecentFamilyBtn1 = (PushButton)panel.AddItem(new PushButtonData("RecentFamily1", "最近使用1", assembly, typeof(RecentFamilyCommand).FullName));
+            RecentFamilyBtn2 = (PushButton)panel.AddItem(new PushButtonData("RecentFamily2", "最近使用2", assembly, typeof(RecentFamilyCommand).FullName));
+            return Result.Succeeded;
+        }
+
+        public Result OnShutdown(UIControlledApplication application)
+        {
+            return Result.Succeeded;
+        }
 
         public static Bitmap ResizeImage(Bitmap bmp, int width, int height)
         {

@@ -36,7 +36,6 @@ namespace TechRevitPlugins.Tests
                 Assert.Equal(new[] { "建筑", "结构" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
                 Assert.Empty(Host.Node(tree, "企业族库/结构").Nodes);
                 Assert.NotNull(Host.Node(tree, "企业族库/建筑/门窗/木门"));
-                form.Close();
             }
         }
 
@@ -65,7 +64,6 @@ namespace TechRevitPlugins.Tests
                 Assert.Equal(new[] { "WoodDoor20.rfa", "WoodDoor21.rfa", "WoodDoor22.rfa", "WoodDoor23.rfa", "WoodDoor24.rfa", "WoodDoor25.rfa" }, Host.Names(form, "flowLayoutPanel1").OrderBy(n => n));
                 search.Text = " ";
                 Assert.Equal(25, Host.Cards(form, "flowLayoutPanel1").Length);
-                form.Close();
             }
         }
 
@@ -85,7 +83,6 @@ namespace TechRevitPlugins.Tests
                 Assert.Equal(new[] { "WoodDoor03.rfa" }, Host.Names(form, "flowLayoutPanel2"));
                 tree.SelectedNode = Host.Node(tree, "企业族库/建筑/门窗/木门");
                 Assert.Equal(new[] { "WoodDoor03.rfa" }, Host.Names(form, "flowLayoutPanel2"));
-                form.Close();
             }
         }
     }

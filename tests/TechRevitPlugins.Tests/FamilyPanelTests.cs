@@ -21,7 +21,6 @@ namespace TechRevitPlugins.Tests
             FamilyPanel card = Host.Cards(form, "flowLayoutPanel1").Single(c => c.fileName == fileName);
             Host.Find<Button>(card, button).PerformClick();
             host.RunRaised();
-            form.Close();
         }
 
         static JObject Recent()

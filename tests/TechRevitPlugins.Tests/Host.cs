@@ -25,8 +25,6 @@ namespace TechRevitPlugins.Tests
         public Document Doc = new Document();
         public UIDocument UIDoc;
         public UIApplication UIApp;
-        public ExecuteEventHandler Handler = new ExecuteEventHandler();
-        public ExternalEvent Event;
         public string Messages = "";
         System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 50 };
 
@@ -34,7 +32,6 @@ namespace TechRevitPlugins.Tests
         {
             UIDoc = new UIDocument(Doc);
             UIApp = new UIApplication(UIDoc);
-            Event = ExternalEvent.Create(Handler);
             Config.ServiceUrl = ServiceUrl;
             if (Config.UserToken == "")
             {
@@ -72,13 +69,18 @@ namespace TechRevitPlugins.Tests
         }
 
         /// <summary>
-        /// Opens the cloud library window as its command does.
+        /// Runs a command over the open document as the host does on a click of its ribbon button.
         /// </summary>
+        public Result Run(IExternalCommand command)
+        {
+            string message = "";
+            return command.Execute(new ExternalCommandData { Application = UIApp }, ref message, new ElementSet());
+        }
+
         public CloudFamily OpenLibrary(int collect)
         {
-            CloudFamily form = new CloudFamily(collect) { doc = Doc, uiDoc = UIDoc, _executeEventHandler = Handler, _externalEvent = Event };
-            form.Show();
-            return form;
+            Run(collect == 0 ? new CloudFamilyCommand() : (IExternalCommand)new CollectFamilyCommand());
+            return CloudFamily.form;
         }
 
         public static T Find<T>(Control parent, string name) where T : Control
@@ -134,6 +136,8 @@ namespace TechRevitPlugins.Tests
 
         public void Dispose()
         {
+            CloudFamily.form?.Close();
+            RecentFamily.form?.Close();
             closer.Dispose();
         }
     }

@@ -33,8 +33,8 @@ namespace TechRevitPlugins.Tests
                 };
                 File.WriteAllText(Config.ModuleDirectory + "recent.json", recent.ToString());
 
-                RecentFamily form = new RecentFamily { doc = host.Doc, uiDoc = host.UIDoc, _executeEventHandler = host.Handler, _externalEvent = host.Event };
-                form.Show();
+                host.Run(new RecentFamilyCommand());
+                RecentFamily form = RecentFamily.form;
                 Button[] buttons = form.Controls.Find("flowLayoutPanel1", true)[0].Controls.Cast<Button>().ToArray();
                 Assert.Equal(new[] { "window", "door" }, buttons.Select(b => (string)b.Tag));
                 Assert.NotNull(buttons[1].BackgroundImage);
@@ -43,7 +43,6 @@ namespace TechRevitPlugins.Tests
 
                 buttons[1].PerformClick();
                 host.RunRaised();
-                form.Close();
 
                 Assert.Equal("Door", host.Elements<Family>().Single().Name);
                 Assert.Equal("Door", host.Elements<FamilyInstance>().Single().Name);
