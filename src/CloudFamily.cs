@@ -847,7 +847,7 @@ namespace TechRevitPlugins
             try
             {
                 RegistryKey root = Registry.CurrentUser;
-                RegistryKey software = root.OpenSubKey("TechRevitPasswordKey", true);
+                RegistryKey software = root.CreateSubKey("TechRevitPasswordKey");
                 // The chosen tenant is saved so CloudFamily_Load can preselect it next time. Only
                 // the library tab saves it.
                 software.SetValue("UserTenantID", Config.TenantID);

@@ -40,6 +40,21 @@ namespace TechRevitPlugins.Tests
         }
 
         [Fact]
+        public void LibraryPreselectsTheLastChosenTenant()
+        {
+            using (Host host = new Host())
+            {
+                CloudFamily form = host.OpenLibrary(0);
+                Host.Find<ComboBox>(form, "m_cmbTenant").SelectedIndex = 1;
+                form.Close();
+
+                form = host.OpenLibrary(0);
+                Assert.Equal("第二建设公司", Host.Find<ComboBox>(form, "m_cmbTenant").SelectedItem.ToString());
+                Assert.Equal("项目族库", Host.Find<TreeView>(form, "m_cateTree").Nodes[0].Text);
+            }
+        }
+
+        [Fact]
         public void CategoryShowsACardPerFamilyFileAndSearchFiltersThem()
         {
             using (Host host = new Host())

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Microsoft.Win32;
 using TechRevitPlugins;
 using Xunit;
 
@@ -39,6 +40,7 @@ namespace TechRevitPlugins.Tests
             }
             Config.ModuleDirectory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(Config.ModuleDirectory);
+            Registry.CurrentUser.DeleteSubKeyTree("TechRevitPasswordKey", false);
             Config.RecentFamilyData.Clear();
             FamilyPanel.isRun = false;
             closer.Tick += (s, e) =>
