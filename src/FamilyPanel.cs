@@ -230,17 +230,19 @@ namespace TechRevitPlugins
         }
 
         /// <summary>
-        /// Rewrites recent.json from Config.RecentFamilyData, keyed by the current time's string.
+        /// Rewrites recent.json from Config.RecentFamilyData, read first from recent.json, keyed by
+        /// the current time's sortable text.
         /// </summary>
         private void recordRecentFamily()
         {
+            RecentFamily.ReadRecentFamilyData();
             JObject data = new JObject();
             data.Add("filePath", filePath);
             data.Add("prePicPath", prePicPath);
             data.Add("fileId", fileId);
             data.Add("familyName", familyName);
             
-            string key = DateTime.Now.ToString();
+            string key = DateTime.Now.ToString("s");
             // Drops older entries for the same fileId so each family appears once, under its
             // newest time.
             foreach(string k in Config.RecentFamilyData.Keys.ToList())

@@ -31,10 +31,12 @@ namespace TechRevitPlugins
         private System.ComponentModel.IContainer components = null;
         private FlowLayoutPanel flowLayoutPanel1;
 
-        public RecentFamily()
+        /// <summary>
+        /// Reads recent.json into Config.RecentFamilyData before the window shows the list or a
+        /// family is recorded.
+        /// </summary>
+        public static void ReadRecentFamilyData()
         {
-            InitializeComponent();
-            
             // The recent list is read from recent.json only while the shared Config list is empty,
             // so later windows reuse the list in memory.
             if (Config.RecentFamilyData.Count == 0)
@@ -56,8 +58,12 @@ namespace TechRevitPlugins
                 
 
             }
-           
-            
+        }
+
+        public RecentFamily()
+        {
+            InitializeComponent();
+            ReadRecentFamilyData();
 
             List<string> keyList=new List<string>();
             foreach (string key in Config.RecentFamilyData.Keys)
@@ -210,7 +216,7 @@ namespace TechRevitPlugins
             DateTime time = DateTime.Now;
             // Re-keying the entry with the current time moves it to the top of the descending
             // order.
-            string key = time.ToString();
+            string key = time.ToString("s");
             string preKey = "";
             foreach (string iKey in Config.RecentFamilyData.Keys)
             {

@@ -1,5 +1,8 @@
+using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Newtonsoft.Json.Linq;
@@ -33,12 +36,15 @@ namespace TechRevitPlugins.Tests
         {
             using (Host host = new Host())
             {
+                // Used in an earlier run; the recent families window has not been opened in this one.
+                File.WriteAllText(Config.ModuleDirectory + "recent.json", new JObject { ["2026-01-01T08:00:00"] = new JObject { ["fileId"] = "f09" } }.ToString());
+
                 Click(host, "企业族库/建筑/门窗/木门", "WoodDoor01.rfa", "button1");
 
                 Assert.Equal("加载成功!\n", host.Messages);
                 Assert.True(File.Exists(Config.ModuleDirectory + "TechRevit/f01/WoodDoor01.rfa"));
                 Assert.Equal("WoodDoor01", host.Elements<Family>().Single().Name);
-                Assert.Equal("f01", (string)Recent().Properties().Single().Value["fileId"]);
+                Assert.Equal(new[] { "f01", "f09" }, Recent().Properties().Select(p => (string)p.Value["fileId"]));
             }
         }
 
@@ -81,11 +87,24 @@ namespace TechRevitPlugins.Tests
         {
             using (Host host = new Host())
             {
-                Click(host, "企业族库/结构", "Column.rfa", "button2");
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("zh-CN");
+                try
+                {
+                    Click(host, "企业族库/结构", "Column.rfa", "button2");
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
 
                 Assert.Equal("Column", host.Elements<FamilyInstance>().Single().Name);
                 Assert.False(FamilyPanel.isRun);
-                Assert.Equal("f31", (string)Recent().Properties().Single().Value["fileId"]);
+                JProperty recent = Recent().Properties().Single();
+                Assert.Equal("f31", (string)recent.Value["fileId"]);
+                // Keyed by the sortable text of the time, whatever the user's culture, so that the
+                // newest sorts first as text.
+                Assert.Equal(recent.Name, DateTime.ParseExact(recent.Name, "s", CultureInfo.InvariantCulture).ToString("s"));
             }
         }
 
