@@ -244,9 +244,8 @@ namespace TechRevitPlugins
 
                         FileInfo TempInfo = new FileInfo(tempFile);
 
-                        // MoveTo throws if the target already exists; the catch then returns
-                        // strNewFile, which is already set although no file was moved, and the
-                        // temp file is left behind.
+                        // An existing file of that name is replaced, as HttpDownloadFile does.
+                        File.Delete(strNewFile);
                         TempInfo.MoveTo(strNewFile);
                     }
 

@@ -40,6 +40,7 @@ namespace TechRevitPlugins.Tests
             }
             Config.ModuleDirectory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(Config.ModuleDirectory);
+            Config.BIMTempPath = Config.ModuleDirectory + "temp" + Path.DirectorySeparatorChar;
             Registry.CurrentUser.DeleteSubKeyTree("TechRevitPasswordKey", false);
             Config.RecentFamilyData.Clear();
             FamilyPanel.isRun = false;

@@ -42,14 +42,16 @@ namespace TechRevitPlugins.Tests
         }
 
         [Fact]
-        public async Task HttpDownloadNamesTheFileByContentDisposition()
+        public async Task HttpDownloadNamesTheFileByContentDispositionAndReplacesAnOlderOne()
         {
             using (new Host())
             {
+                File.WriteAllText(Config.ModuleDirectory + "Column.rfa", "an older download");
                 string path = await Request.HttpDownload(Host.ServiceUrl + "/bim5d-tech/api/tech-basis/v4/craft/media/download?orgId=o1&key=CRAFT_NODE_MODEL/m01.rfa&moduleCode=CRAFT_NODE_MODEL", Config.ModuleDirectory);
 
                 Assert.Equal(Config.ModuleDirectory + "Column.rfa", path);
                 Assert.StartsWith("Placeholder", File.ReadAllText(path));
+                Assert.Empty(Directory.GetFiles(Config.BIMTempPath));
             }
         }
 
