@@ -143,9 +143,9 @@ namespace TechRevitPlugins
         /// </summary>
         private void ThreadMethodTenant(object obj)
         {
+            ParamThreadTenantData data = (ParamThreadTenantData)obj;
             try
             {
-                ParamThreadTenantData data = (ParamThreadTenantData)obj;
                 Config.TenantID = data.tenantID;
                 string url = string.Format("{0}/org/all?product=BIM_TECH_VIEW", Config.ServiceUrl + "/bim5d-tech/api/tech-basis/v4");
                 dynamic json = Request.HttpGet(url, data.tenantID).ConfigureAwait(false).GetAwaiter().GetResult();
@@ -164,21 +164,30 @@ namespace TechRevitPlugins
                         // list.
                         if (roles.Count == 0)
                         {
-                            listIgnoreTenant.Add(data.tenantID);
+                            lock (listIgnoreTenant)
+                            {
+                                listIgnoreTenant.Add(data.tenantID);
+                            }
                         }
                     }
                     catch
                     {
-                        listIgnoreTenant.Add(data.tenantID);
+                        lock (listIgnoreTenant)
+                        {
+                            listIgnoreTenant.Add(data.tenantID);
+                        }
                     }
                 }
-                // CloudFamily_Load waits on this event before it fills the combos.
-                data.mre.Set();
-
             }
             catch
             {
 
+            }
+            finally
+            {
+                // CloudFamily_Load waits on this event before it fills the combos, so it is set
+                // even when a request fails.
+                data.mre.Set();
             }
         }
         /// <summary>
@@ -523,10 +532,10 @@ namespace TechRevitPlugins
                 input.Add("viewPageLaneId", data.LaneId);
                 dynamic json = Request.HttpPost(input, fullUrl).ConfigureAwait(false).GetAwaiter().GetResult();
                 dynamic list = json["data"];
-                int totalPage = Convert.ToInt32(list["totalPage"].ToString());
                 List<ManualResetEvent> listmre = new List<ManualResetEvent>();//线程开关
                 if (list != null)
                 {
+                    int totalPage = Convert.ToInt32(list["totalPage"].ToString());
                     JArray array = list["records"];
                     if (array != null)
                     {
@@ -613,10 +622,10 @@ namespace TechRevitPlugins
                 dynamic json = Request.HttpPost(input, fullUrl).ConfigureAwait(false).GetAwaiter().GetResult();
                 dynamic list = json["data"];
 
-                int totalPage = Convert.ToInt32(list["totalPage"].ToString());
                 List<ManualResetEvent> listmre = new List<ManualResetEvent>();//线程开关
                 if (list != null)
                 {
+                    int totalPage = Convert.ToInt32(list["totalPage"].ToString());
                     JArray array = list["records"];
                     if (array != null)
                     {
@@ -980,9 +989,9 @@ namespace TechRevitPlugins
         /// </summary>
         private void ThreadMethodCateCollect(object obj)
         {
+            ParamNodeData data = (ParamNodeData)obj;
             try
             {
-                ParamNodeData data = (ParamNodeData)obj;
                 string pageLaneType = data.pageLaneType;
                 string laneId = data.laneId;
                 string laneName = data.laneName;
@@ -1047,10 +1056,14 @@ namespace TechRevitPlugins
                         dicTreeNodeCollect[id + laneId] = tndRoot;
                     }
                 }
-                data.mre.Set();
             }
             catch
             {
+            }
+            finally
+            {
+                // The favorites handler waits on this event, so it is set even when a request fails.
+                data.mre.Set();
             }
         }
 

@@ -40,6 +40,28 @@ namespace TechRevitPlugins.Tests
         }
 
         [Fact]
+        public void LibraryAndFavoritesOpenWhenTheServerGivesNoData()
+        {
+            using (Host host = new Host())
+            {
+                // No organisation id for 第二建设公司's check, no categories for 企业族库, no page for 道路.
+                Config.ServiceUrl = Host.Serve(request =>
+                    request.Url.AbsolutePath.EndsWith("/org/all") && request.Headers["x-tenant-id"] == "t2" ? "{\"data\":{}}"
+                    : request.Url.AbsolutePath.EndsWith("/categorys") || request.Url.AbsolutePath.EndsWith("/craft/media/list") ? "{\"data\":null}"
+                    : null);
+                CloudFamily form = host.OpenLibrary(0);
+                Assert.Equal(new[] { "第一建设公司", "第二建设公司" }, Host.Find<ComboBox>(form, "m_cmbTenant").Items.Cast<object>().Select(i => i.ToString()));
+
+                TreeView tree = Host.Find<TreeView>(form, "m_cateTree");
+                tree.SelectedNode = Host.Node(tree, "道路");
+                Assert.Empty(Host.Cards(form, "flowLayoutPanel1"));
+
+                Host.Find<TabControl>(form, "tabControl1").SelectedIndex = 1;
+                Assert.Empty(Host.Find<TreeView>(form, "m_cateTree1").Nodes);
+            }
+        }
+
+        [Fact]
         public void LibraryPreselectsTheLastChosenTenant()
         {
             using (Host host = new Host())

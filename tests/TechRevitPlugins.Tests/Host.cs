@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
@@ -28,9 +30,13 @@ namespace TechRevitPlugins.Tests
         public UIApplication UIApp;
         public string Messages = "";
         System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 50 };
+        System.Threading.Timer watchdog;
 
         public Host()
         {
+            // A UI thread that waits for ever, as a hung host does, fails the test instead.
+            Thread ui = Thread.CurrentThread;
+            watchdog = new System.Threading.Timer(state => ui.Interrupt(), null, 60000, Timeout.Infinite);
             UIDoc = new UIDocument(Doc);
             UIApp = new UIApplication(UIDoc);
             Config.ServiceUrl = ServiceUrl;
@@ -62,6 +68,44 @@ namespace TechRevitPlugins.Tests
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             return port;
+        }
+
+        /// <summary>
+        /// A server that gives answer's reply to a request, or the cloud server stand-in's reply where
+        /// answer gives null.
+        /// </summary>
+        public static string Serve(Func<HttpListenerRequest, string> answer)
+        {
+            string url = "http://localhost:" + FreePort();
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(url + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                HttpClient client = new HttpClient();
+                while (true)
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    string reply = answer(context.Request);
+                    if (reply == null)
+                    {
+                        HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(context.Request.HttpMethod), ServiceUrl + context.Request.Url.PathAndQuery);
+                        message.Headers.TryAddWithoutValidation("Authorization", context.Request.Headers["Authorization"]);
+                        message.Headers.TryAddWithoutValidation("x-tenant-id", context.Request.Headers["x-tenant-id"]);
+                        if (context.Request.HasEntityBody)
+                        {
+                            message.Content = new StreamContent(context.Request.InputStream);
+                        }
+                        HttpResponseMessage response = client.SendAsync(message).Result;
+                        context.Response.StatusCode = (int)response.StatusCode;
+                        reply = response.Content.ReadAsStringAsync().Result;
+                    }
+                    byte[] bytes = Encoding.UTF8.GetBytes(reply);
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
+            return url;
         }
 
         static string StartCloudServer()
@@ -140,8 +184,11 @@ namespace TechRevitPlugins.Tests
         public void Dispose()
         {
             CloudFamily.form?.Close();
+            // A window whose load failed closes without raising FormClosed.
+            CloudFamily.form = null;
             RecentFamily.form?.Close();
             closer.Dispose();
+            watchdog.Dispose();
         }
     }
 }
