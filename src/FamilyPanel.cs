@@ -57,6 +57,11 @@ namespace TechRevitPlugins
 
         private void button1_Click(object sender, EventArgs e)
         {
+            // A family deleted from the model since it was loaded is looked up again.
+            if (family != null && !family.IsValidObject)
+            {
+                family = null;
+            }
             if(family != null)
             {
                 MessageBox.Show(Parent, "此族已加载!", "提示");
@@ -88,12 +93,15 @@ namespace TechRevitPlugins
                     string downloadpath = downloadRfa();
                     if (downloadpath != "")
                     {
-                        Transaction ts = new Transaction(doc);
-                        ts.Start("载入族");
-                        // LoadFamily returns false and leaves family null when a family of that
-                        // name is already in the model or loading is cancelled.
-                        bool b = doc.LoadFamily(downloadpath, out family);
-                        ts.Commit();
+                        bool b;
+                        using (Transaction ts = new Transaction(doc))
+                        {
+                            ts.Start("载入族");
+                            // LoadFamily returns false and leaves family null when a family of that
+                            // name is already in the model or loading is cancelled.
+                            b = doc.LoadFamily(downloadpath, out family);
+                            ts.Commit();
+                        }
                         if (!b)
                         {
                             MessageBox.Show(Parent, "此族已加载或者已取消加载!", "提示");
@@ -166,6 +174,10 @@ namespace TechRevitPlugins
                 return;
             }
 
+            if (family != null && !family.IsValidObject)
+            {
+                family = null;
+            }
             // Look up a family already loaded under the same name so it is not downloaded again.
             if(family == null)
             {
@@ -194,10 +206,12 @@ namespace TechRevitPlugins
                         string downLoadPath = downloadRfa();
                         if (downLoadPath != "")
                         {
-                            Transaction ts = new Transaction(doc);
-                            ts.Start("载入族");
-                            doc.LoadFamily(downLoadPath, out family);
-                            ts.Commit();
+                            using (Transaction ts = new Transaction(doc))
+                            {
+                                ts.Start("载入族");
+                                doc.LoadFamily(downLoadPath, out family);
+                                ts.Commit();
+                            }
                         }
                     }
                     if(family == null)
@@ -264,7 +278,7 @@ namespace TechRevitPlugins
             {
                 sortList.Add(k);
             }
-            // Keys are ordered by descending string comparison, and entries from index 0 to 20 are
+            // Keys are ordered by descending string comparison, and the first twenty entries are
             // written.
             sortList.Sort((string a, string b) => {
                 return b.CompareTo(a);
@@ -272,7 +286,7 @@ namespace TechRevitPlugins
             JObject top20List = new JObject();
             for(int i = 0; i < sortList.Count; i++)
             {
-                if(i > 20)
+                if(i >= 20)
                 {
                     break;
                 }

@@ -30,6 +30,15 @@ namespace Autodesk.Revit.DB
     {
         public ElementId Id { get; internal set; }
         public string Name { get; internal set; }
+        public Document Document { get; internal set; }
+
+        /// <summary>
+        /// False once the element is deleted from its document.
+        /// </summary>
+        public bool IsValidObject
+        {
+            get { return Document.elements.Contains(this); }
+        }
     }
 
     public class Family : Element
@@ -55,12 +64,33 @@ namespace Autodesk.Revit.DB
     {
         internal List<Element> elements = new List<Element>();
         internal Transaction openTransaction;
+        int lastId;
 
         internal T Add<T>(T element) where T : Element
         {
-            element.Id = new ElementId(elements.Count + 1);
+            element.Id = new ElementId(++lastId);
+            element.Document = this;
             elements.Add(element);
             return element;
+        }
+
+        /// <summary>
+        /// Deletes the element and what depends on it: a family's types, and the instances placed of them.
+        /// </summary>
+        public ICollection<ElementId> Delete(ElementId elementId)
+        {
+            if (openTransaction == null)
+            {
+                throw new InvalidOperationException("Modification of the document is forbidden outside of a transaction.");
+            }
+            ISet<ElementId> ids = new HashSet<ElementId> { elementId };
+            if (GetElement(elementId) is Family family)
+            {
+                ids.UnionWith(family.symbolIds);
+            }
+            List<Element> deleted = elements.Where(e => ids.Contains(e.Id) || e is FamilyInstance instance && ids.Contains(instance.Symbol.Id)).ToList();
+            elements.RemoveAll(deleted.Contains);
+            return deleted.Select(e => e.Id).ToList();
         }
 
         /// <summary>

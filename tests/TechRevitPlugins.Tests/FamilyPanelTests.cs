@@ -109,6 +109,25 @@ namespace TechRevitPlugins.Tests
         }
 
         [Fact]
+        public void PlaceAfterTheFamilyWasDeletedFromTheModelLoadsItAgain()
+        {
+            using (Host host = new Host())
+            {
+                Click(host, "企业族库/结构", "Column.rfa", "button2");
+                using (Transaction ts = new Transaction(host.Doc))
+                {
+                    ts.Start("删除");
+                    host.Doc.Delete(host.Elements<Family>().Single().Id);
+                    ts.Commit();
+                }
+
+                Click(host, "企业族库/结构", "Column.rfa", "button2");
+
+                Assert.Equal("Column", host.Elements<FamilyInstance>().Single().Name);
+            }
+        }
+
+        [Fact]
         public void PlaceWhileAPlacementRunsSaysSo()
         {
             using (Host host = new Host())
