@@ -222,7 +222,8 @@ namespace TechRevitPlugins
                         }
                         else
                         {
-                            strFileName = Path.GetFileName(url);
+                            // The address's path, less any query, names the file.
+                            strFileName = Path.GetFileName(new Uri(url).AbsolutePath);
                         }
 
 
@@ -253,9 +254,9 @@ namespace TechRevitPlugins
             }
             catch (Exception ex)
             {
-                // Any failure, including a non-OK status, returns the path computed so far, which
-                // is empty unless the failure came after the target was chosen.
-                return strNewFile;
+                // Any failure, a failed move into place included, returns "", as a non-OK status
+                // does.
+                return "";
             }
             finally
             {
@@ -263,6 +264,8 @@ namespace TechRevitPlugins
                 {
                     fileStream.Close();
                 }
+                // A moved temp file is gone already; one left by a failure is removed.
+                File.Delete(tempFile);
             }
 
             return strNewFile;

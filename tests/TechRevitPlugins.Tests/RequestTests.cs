@@ -51,6 +51,12 @@ namespace TechRevitPlugins.Tests
 
                 Assert.Equal(Config.ModuleDirectory + "Column.rfa", path);
                 Assert.StartsWith("Placeholder", File.ReadAllText(path));
+
+                // Without Content-Disposition the name is the address's file name, less its query; a
+                // download that cannot be moved into place gives no path.
+                string url = Host.Serve(request => "door bytes");
+                Assert.Equal(Config.ModuleDirectory + "Door.rfa", await Request.HttpDownload(url + "/files/Door.rfa?key=1", Config.ModuleDirectory));
+                Assert.Equal("", await Request.HttpDownload(url + "/files/Door.rfa", Config.ModuleDirectory + "missing/"));
                 Assert.Empty(Directory.GetFiles(Config.BIMTempPath));
             }
         }
@@ -62,28 +68,19 @@ namespace TechRevitPlugins.Tests
             {
                 string file = Config.ModuleDirectory + "Door.rfa";
                 File.WriteAllText(file, "door bytes");
-                HttpListener listener = new HttpListener();
-                string url = "http://localhost:" + Host.FreePort() + "/upload/";
-                listener.Prefixes.Add(url);
-                listener.Start();
-                Task<string> received = Task.Run(() =>
+                string request = "";
+                string url = Host.Serve(r =>
                 {
-                    HttpListenerContext context = listener.GetContext();
-                    string request = context.Request.Headers["Authorization"] + "\n" + new StreamReader(context.Request.InputStream).ReadToEnd();
-                    byte[] reply = Encoding.UTF8.GetBytes("{\"data\":\"ok\"}");
-                    context.Response.OutputStream.Write(reply, 0, reply.Length);
-                    context.Response.Close();
-                    return request;
+                    request = r.Headers["Authorization"] + "\n" + new StreamReader(r.InputStream).ReadToEnd();
+                    return "{\"data\":\"ok\"}";
                 });
 
-                dynamic result = await Request.httpUpload(url, file);
-                listener.Stop();
+                dynamic result = await Request.httpUpload(url + "/upload/", file);
 
                 Assert.Equal("ok", (string)result["data"]);
-                string body = await received;
-                Assert.StartsWith("Bearer " + Config.UserToken, body);
-                Assert.Contains("filename=Door.rfa", body);
-                Assert.Contains("\r\n\r\ndoor bytes\r\n--", body);
+                Assert.StartsWith("Bearer " + Config.UserToken, request);
+                Assert.Contains("filename=Door.rfa", request);
+                Assert.Contains("\r\n\r\ndoor bytes\r\n--", request);
             }
         }
     }
