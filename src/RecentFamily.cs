@@ -245,11 +245,11 @@ namespace TechRevitPlugins
             {
                 newJson.Add(keyList[i], Config.RecentFamilyData[keyList[i]]);
                 // The first two entries in the new order set the two toolbar icons, scaled to 34
-                // by 34.
+                // by 34, where their preview file is still there.
                 if (i == 0 && App.app.RecentFamilyBtn1 != null)
                 {
                     string prePicPath = Config.RecentFamilyData[keyList[i]]["prePicPath"].ToString();
-                    if (prePicPath != "")
+                    if (File.Exists(prePicPath))
                     {
                         System.Drawing.Bitmap bm = App.ResizeImage(new Bitmap(System.Drawing.Image.FromFile(prePicPath)), 34, 34);
                         App.app.RecentFamilyBtn1.Image = App.BitmapToBitmapImage(bm);
@@ -259,7 +259,7 @@ namespace TechRevitPlugins
                 if (i == 1 && App.app.RecentFamilyBtn2 != null)
                 {
                     string prePicPath = Config.RecentFamilyData[keyList[i]]["prePicPath"].ToString();
-                    if (prePicPath != "")
+                    if (File.Exists(prePicPath))
                     {
                         System.Drawing.Bitmap bm = App.ResizeImage(new Bitmap(System.Drawing.Image.FromFile(prePicPath)), 34, 34);
                         App.app.RecentFamilyBtn2.Image = App.BitmapToBitmapImage(bm);
