@@ -497,7 +497,7 @@ namespace TechRevitPlugins
                 }
             }
         }
-        private void treeView1_AfterSelect(object sender, TreeViewEventArgs e)
+        private void m_cateTree_AfterSelect(object sender, TreeViewEventArgs e)
         {
             TreeNode tn = m_cateTree.SelectedNode;
             if (tn == null)
@@ -919,7 +919,7 @@ namespace TechRevitPlugins
                             {
                                 TreeNode node1 = m_cateTree.Nodes.Add(name);
                                 // The category code passed as type is stored as Name, and the
-                                // display text as LaneName. treeView1_AfterSelect sends Name as
+                                // display text as LaneName. m_cateTree_AfterSelect sends Name as
                                 // the categoryKeys filter, so Name must keep the code.
                                 TreeNodeData tnd = new TreeNodeData(id, type, pageLaneType, laneId, name, "");
                                 node1.Tag = tnd;
@@ -1582,7 +1582,7 @@ namespace TechRevitPlugins
             this.m_cateTree.Size = new System.Drawing.Size(308, 572);
             this.m_cateTree.TabIndex = 1;
             this.m_cateTree.TabStop = false;
-            this.m_cateTree.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.treeView1_AfterSelect);
+            this.m_cateTree.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.m_cateTree_AfterSelect);
             // 
             // tableLayoutPanel1
             // 
