@@ -24,8 +24,8 @@ namespace TechRevitPlugins
         public ExecuteEventHandler _executeEventHandler;
         public ExternalEvent _externalEvent;
         private string curFileId;
-        Dictionary<string, string> dirFileId_Path = new Dictionary<string, string>();
-        Dictionary<string, string> dirFileId_FamilyName = new Dictionary<string, string>();
+        Dictionary<string, string> dicFileId_Path = new Dictionary<string, string>();
+        Dictionary<string, string> dicFileId_FamilyName = new Dictionary<string, string>();
         public static RecentFamily form = null;
 
         private System.ComponentModel.IContainer components = null;
@@ -111,8 +111,8 @@ namespace TechRevitPlugins
                 // Duplicate fileIds share one map entry, so the entry read last decides the path
                 // and name for every such button.
                 button.Tag = item["fileId"].ToString();
-                dirFileId_Path[item["fileId"].ToString()] = filePath;
-                dirFileId_FamilyName[item["fileId"].ToString()] = item["familyName"].ToString();
+                dicFileId_Path[item["fileId"].ToString()] = filePath;
+                dicFileId_FamilyName[item["fileId"].ToString()] = item["familyName"].ToString();
                 button.Click += button_Click;
                 // The container is created on first use so that Dispose also releases the
                 // tooltips.
@@ -137,8 +137,8 @@ namespace TechRevitPlugins
             //载入族
             Button button = (Button)sender;
             string fileId = button.Tag.ToString();
-            string fileFullName = dirFileId_Path[fileId];
-            string curFamilyName=dirFileId_FamilyName[fileId];
+            string fileFullName = dicFileId_Path[fileId];
+            string curFamilyName=dicFileId_FamilyName[fileId];
             
             // Matching is by family name only. A family already in the model is reused and the
             // file is not reloaded.
