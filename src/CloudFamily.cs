@@ -268,11 +268,11 @@ namespace TechRevitPlugins
             // listTenant order minus the ignored tenants.
             foreach (ComboBoxItem<string, string> item in listTenant)
             {
-                if (!listIgnoreTenant.Contains(item.Key.ToString()))
+                if (!listIgnoreTenant.Contains(item.Key))
                 {
-                    m_cmbTenant.Items.Add(new ComboBoxItem<string, string>(item.Key.ToString(), item.Value.ToString()));
-                    m_cmbTenant1.Items.Add(new ComboBoxItem<string, string>(item.Key.ToString(), item.Value.ToString()));
-                    if (tenantIDLast == item.Key.ToString())
+                    m_cmbTenant.Items.Add(new ComboBoxItem<string, string>(item.Key, item.Value));
+                    m_cmbTenant1.Items.Add(new ComboBoxItem<string, string>(item.Key, item.Value));
+                    if (tenantIDLast == item.Key)
                     {
                         tenantIndex = m_cmbTenant.Items.Count - 1;
 
