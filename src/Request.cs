@@ -131,7 +131,6 @@ namespace TechRevitPlugins
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     string result = response.Content.ReadAsStringAsync().Result;
-                    var resultStream = response.Content.ReadAsStreamAsync().Result;
                     dynamic retVal = JsonConvert.DeserializeObject(result);
                     // A 200 response can still report failure through "success"; a missing
                     // "success" field is treated as success.
@@ -412,21 +411,16 @@ namespace TechRevitPlugins
             {
                 int bufferLength = 409600;
                 byte[] buffer = new byte[bufferLength];
-                long totalDot = 0;
                 // The first chunk is read before the request stream is opened; the loop then
                 // writes it after the header, so header, every chunk and trailer go out in that
                 // order.
                 int size = r.Read(buffer, 0, bufferLength);
                 Stream postStream = request.GetRequestStream();
                 postStream.Write(headerBytes, 0, headerBytes.Length);
-                int temp = 0;
-                temp += size;
                 while (size > 0)
                 {
                     postStream.Write(buffer, 0, size);
-                    totalDot += size;
                     size = r.Read(buffer, 0, bufferLength);
-                    temp += size;
                 }
                 postStream.Write(endBytes, 0, endBytes.Length);
                 postStream.Close();
